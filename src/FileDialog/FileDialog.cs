@@ -33,7 +33,7 @@ namespace NETCFFileDialog
         public string InitialDir
         {
             get { return GetFilePath(); }
-            set { SetFilePath(Path.GetDirectoryName(value)); }
+            set { SetFilePath(value); }
         }
 
         public string Filter

@@ -24,7 +24,7 @@ namespace NETCFFileDialog
         };
 
 
-        public static string RootPath = "\\";
+        public static string RootPath = Path.DirectorySeparatorChar.ToString();
         public static string GoBackText = "..";
 
         public static void ShowFolderContents(ListView list, ref string strPath, string strFilter)

@@ -30,7 +30,7 @@ namespace NETCFFileDialog
 
         private bool _bLocking = false;
         private string _strCurrentFolder = string.Empty;
-        private string _strCurrentFilter = string.Empty;
+        private string _strCurrentFilter = "*.*";
         private bool _bClosing = false;
         private bool _bFileExist = true;
         private bool _bPathExist = true;
@@ -223,7 +223,7 @@ namespace NETCFFileDialog
 
         public string Filter
         {
-            get { return (string)comboBoxFilter.SelectedItem; }
+            get { return Convert.ToString(comboBoxFilter.SelectedItem); }
             set
             {
                 string[] items = value.Split('|');
